@@ -31,6 +31,7 @@ namespace Intel.GALDETRO.Hardware.TR
             : this(deviceAddress)
         {
             i2cDeviceInterface = new TRI2CDeviceInterface(route);
+            i2cDeviceInterface.Open();
         }
 
         /// <summary>
