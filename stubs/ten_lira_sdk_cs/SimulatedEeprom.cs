@@ -1,5 +1,7 @@
 // Stand-in for the vendor SDK ten_lira_sdk_cs and the hardware behind it: a 256-byte I2C EEPROM.
 
+using System;
+
 namespace ten_lira_sdk_cs
 {
     /// <summary>
@@ -14,7 +16,7 @@ namespace ten_lira_sdk_cs
 
         public SimulatedEeprom()
         {
-            System.Array.Fill(Contents, (byte)0xFF);
+            Array.Fill(Contents, (byte)0xFF);
         }
 
         public void Write(byte[] data)

@@ -20,7 +20,7 @@ namespace ten_lira_sdk_cs
         /// </summary>
         public List<SimulatedSwitch> Switches { get; } = new List<SimulatedSwitch>();
 
-        public int InitialisedLibraries { get; set; }
+        public int InitialisedLibraries { get; internal set; }
 
         public SimulatedHost()
         {
