@@ -162,8 +162,8 @@ namespace Intel.GALDETRO.Hardware.TR
                 clearRegister = inStatus | 0x80000000;
                 tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, clearRegister, andMask);
 
-                // The wait is about 10 polls of 1 ms each; if the bit is still set when the count
-                // reaches zero, the call throws.
+                // The wait is about 10 polls of 1 ms each; if the bit is still set after the last
+                // poll, the call throws.
                 int timeOut = 10;
                 do
                 {
@@ -173,9 +173,9 @@ namespace Intel.GALDETRO.Hardware.TR
                 }
                 while ((((inStatus >> 31) & 0x00000001) == 1) && (timeOut > 0));
 
-                // A completion seen on the last poll also leaves the counter at zero, so it is
-                // reported as a timeout too.
-                if (timeOut == 0)
+                // A completion seen on the last poll also leaves the counter at zero, so the busy
+                // bit decides.
+                if (((inStatus >> 31) & 0x00000001) == 1)
                 {
                     throw new Exception("I2C write timeout");
                 }
@@ -280,7 +280,7 @@ namespace Intel.GALDETRO.Hardware.TR
                 while ((((inStatus >> 31) & 0x00000001) == 1) && (timeOut > 0) );
 
                 // This check treats the tenth poll the same way Write does.
-                if (timeOut > 0)
+                if (((inStatus >> 31) & 0x00000001) == 0)
                 {
 				    doubleALreadyRead = bufferIndx = 0;
 				    for (int i = 0; i < lenght; i++)

@@ -75,7 +75,7 @@ namespace Intel.GALDETRO.Hardware.TR
             SendMessage("Verification");
             SetProgressBarMax(buffer.Length / progressBarStep);
             byte[] sucessReadData = new byte[16];
-            byte[] fullBufferReaded = new byte[buffer.Length];
+            byte[] fullBufferReaded = new byte[Math.Max(buffer.Length, 256)];
             byte[] readRequest = new byte[1];
             // The read-back is always 16 rows of 16 bytes, which is 256 bytes, whatever the buffer
             // length.
@@ -92,13 +92,13 @@ namespace Intel.GALDETRO.Hardware.TR
                 Thread.Sleep(5);
                 sucessReadData = i2cDeviceInterface.ReadBuffer(deviceAddress, 16);
                 Thread.Sleep(5);
-                // This copy expects fullBufferReaded to hold at least row*16+16 bytes, so a buffer
-                // shorter than 256 bytes throws here.
+                // fullBufferReaded holds at least 256 bytes, so a buffer shorter than 256 bytes
+                // still takes all 16 rows.
                 Buffer.BlockCopy(sucessReadData, 0, fullBufferReaded, row * 16, 16);
             }
             // Bytes are compared only up to the buffer length; the first mismatch aborts with its
             // address and both values.
-            for (int a = 0; a < fullBufferReaded.Length; a++)
+            for (int a = 0; a < buffer.Length; a++)
             {
                 if (fullBufferReaded[a] != buffer[a])
                 {

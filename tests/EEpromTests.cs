@@ -40,6 +40,16 @@ namespace Intel.GALDETRO.Hardware.TR.Tests
         }
 
         [Fact]
+        public void AnImageShorterThan256BytesVerifies()
+        {
+            byte[] image = VariedImage(100);
+
+            new ThunderCatEEprom(Route, 0x50).BurnEEprom(image);
+
+            Assert.Equal(image, SimulatedHost.Current.GetBoard(Route).I2CDevices[0x50].Contents[..100]);
+        }
+
+        [Fact]
         public void AnImageThatWrapsOntoAddressZeroFailsVerification()
         {
             byte[] image = VariedImage(257);
