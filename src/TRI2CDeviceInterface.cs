@@ -119,48 +119,47 @@ namespace Intel.GALDETRO.Hardware.TR
 
                 // The low byte holds the device address and the next byte holds the length; for
                 // example address 0x50 with 2 bytes gives 0x0250.
-                uint sendbindLength = ((uint)deviceAddress & 0xFF) | (uint)((data_byte_list.Length & 0x000000FF) << 8);
-                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(SW_FW_MAILBOX_DATA_IN0 + 1), sendbindLength, andMask);
+                uint addressAndLength = ((uint)deviceAddress & 0xFF) | (uint)((data_byte_list.Length & 0x000000FF) << 8);
+                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(SW_FW_MAILBOX_DATA_IN0 + 1), addressAndLength, andMask);
 
                 // Clearing
                 uint clearRegister = 0;
                 tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, MSG_OUT_RDATA, clearRegister, andMask);
 
                 // Sending
-                UInt32 command_command = 0;
-                UInt16 byteCounter = 0;
-                UInt16 doubleWordCounter = 0;
+                UInt32 command = 0;
+                UInt16 dwordIndex = 0;
+                UInt16 byteLane = 0;
                 UInt32 currentBufferSent = 0;
 
                 foreach (byte dataByteToWrite in data_byte_list)
                 {
                     // Four bytes fill one dword, so the next register is cleared before packing
                     // into it. Byte index 4 goes to MSG_OUT_RDATA+1 at bits 0 to 7.
-                    if (doubleWordCounter == 4)
+                    if (byteLane == 4)
                     {
-                        doubleWordCounter = 0;
-                        byteCounter++;
-                        tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + byteCounter), clearRegister, andMask);
+                        byteLane = 0;
+                        dwordIndex++;
+                        tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + dwordIndex), clearRegister, andMask);
                     }
 
-                    tlSDKInterface.tl_read_dword_from_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + byteCounter), ref currentBufferSent);
+                    tlSDKInterface.tl_read_dword_from_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + dwordIndex), ref currentBufferSent);
                     // Read-modify-write ORs the byte into its lane, which relies on the register
                     // having been cleared first.
-                    tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + byteCounter), (currentBufferSent | ((uint)dataByteToWrite << (8 * doubleWordCounter))), andMask);
-                    doubleWordCounter++;
+                    tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + dwordIndex), (currentBufferSent | ((uint)dataByteToWrite << (8 * byteLane))), andMask);
+                    byteLane++;
                 }
 
                 // Execute
-                command_command = StringTo4CC("I2CW");
-                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_DATA_IN0, command_command, andMask);
+                command = StringTo4CC("I2CW");
+                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_DATA_IN0, command, andMask);
                 
 
                 uint inStatus = 0;
                 tlSDKInterface.tl_read_dword_from_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, ref inStatus);
                 // Setting bit 31 hands the command to the firmware; the firmware clears the bit
                 // when it finishes.
-                clearRegister = inStatus | 0x80000000;
-                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, clearRegister, andMask);
+                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, inStatus | 0x80000000, andMask);
 
                 // The wait is about 10 polls of 1 ms each; if the bit is still set after the last
                 // poll, the call throws.
@@ -202,7 +201,7 @@ namespace Intel.GALDETRO.Hardware.TR
             throw new NotImplementedException();
         }
 
-        public byte[] ReadBuffer(byte deviceAddress, byte offset, int lenght)
+        public byte[] ReadBuffer(byte deviceAddress, byte offset, int length)
         {
             throw new NotImplementedException();
         }
@@ -236,39 +235,37 @@ namespace Intel.GALDETRO.Hardware.TR
         /// Reads up to 64 bytes with the same mailbox handshake as Write, then unpacks the data
         /// registers four bytes per dword, lowest byte first.
         /// </summary>
-        public byte[] ReadBuffer(byte deviceAddress, int lenght)
+        public byte[] ReadBuffer(byte deviceAddress, int length)
         {
             byte nodeId = 0;
             string dType = "device";
-            ushort doubleALreadyRead = 0;
-            ushort bufferIndx = 0;
-            uint BitReadResult = 0;
+            ushort byteLane = 0;
+            ushort dwordIndex = 0;
             uint currentBufferRead = 0;
             uint andMask = 0xFFFFFFFF;
-            byte[] readDataBuffer = new byte[lenght];
+            byte[] readDataBuffer = new byte[length];
 
             try
             {
-                if (lenght > 64)
+                if (length > 64)
                 {
-                    throw new Exception(string.Format("Max byte buffer is 64 bytes, provided {0}", lenght)); 
+                    throw new Exception(string.Format("Max byte buffer is 64 bytes, provided {0}", length)); 
                 }
 
-                uint sendbindLength = ((uint)deviceAddress & 0xFF) | (uint)(((lenght) & 0x000000FF) << 8);
-                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(SW_FW_MAILBOX_DATA_IN0 + 1), sendbindLength, andMask);
+                uint addressAndLength = ((uint)deviceAddress & 0xFF) | (uint)(((length) & 0x000000FF) << 8);
+                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, (ushort)(SW_FW_MAILBOX_DATA_IN0 + 1), addressAndLength, andMask);
 
                 // Clearing
                 uint clearRegister = 0;
                 tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, MSG_OUT_RDATA, clearRegister, andMask);
 
                 // Execute
-                UInt32 command_command = StringTo4CC("I2CR");
-                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_DATA_IN0, command_command, andMask);
+                UInt32 command = StringTo4CC("I2CR");
+                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_DATA_IN0, command, andMask);
 
                 uint inStatus = 0;
                 tlSDKInterface.tl_read_dword_from_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, ref inStatus);
-                clearRegister = inStatus | 0x80000000;
-                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, clearRegister, andMask);
+                tlSDKInterface.tl_write_dword_with_mask_to_cio_config_space(route, nodeId, dType, SW_FW_MAILBOX_IN, inStatus | 0x80000000, andMask);
 
                 int timeOut = 10;
                 do
@@ -282,20 +279,19 @@ namespace Intel.GALDETRO.Hardware.TR
                 // This check treats the tenth poll the same way Write does.
                 if (((inStatus >> 31) & 0x00000001) == 0)
                 {
-				    doubleALreadyRead = bufferIndx = 0;
-				    for (int i = 0; i < lenght; i++)
+				    byteLane = dwordIndex = 0;
+				    for (int i = 0; i < length; i++)
 				    { // Fetching Buffer read
-					    if (doubleALreadyRead == 4)
+					    if (byteLane == 4)
 					    {
-						    doubleALreadyRead = 0;
-						    bufferIndx++;
+						    byteLane = 0;
+						    dwordIndex++;
 					    }
-                        tlSDKInterface.tl_read_dword_from_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + bufferIndx), ref currentBufferRead);
+                        tlSDKInterface.tl_read_dword_from_cio_config_space(route, nodeId, dType, (ushort)(MSG_OUT_RDATA + dwordIndex), ref currentBufferRead);
 					    // Byte i comes from register i/4 at bit shift 8*(i%4); for example byte 5
 					    // is bits 8 to 15 of MSG_OUT_RDATA+1.
-					    BitReadResult = (currentBufferRead >> (8 * doubleALreadyRead)) & 0xFF;
-					    readDataBuffer[i] = (byte)BitReadResult;
-					    doubleALreadyRead++;
+					    readDataBuffer[i] = (byte)((currentBufferRead >> (8 * byteLane)) & 0xFF);
+					    byteLane++;
 				    }
 				}
 				else
