@@ -64,8 +64,7 @@ namespace Intel.GALDETRO.Hardware.TR
                 tlSDKInterface.tl_init_host_interface();
                 ConnectPcie();
 
-                bool routeFlag = RouteValidation(route);
-                if (!routeFlag)
+                if (!RouteValidation(route))
                 {
                     throw new Exception(string.Format("{0} route not found", route));
                 }
@@ -84,7 +83,7 @@ namespace Intel.GALDETRO.Hardware.TR
         /// Checks the root switch's route, then the switches directly on its connected null ports,
         /// skipping the upstream port. It searches only one level deep.
         /// </summary>
-        private bool RouteValidation(string reqestedRoute)
+        private bool RouteValidation(string requestedRoute)
         {
             byte nullPortsNumber = 0;
             byte upStreamPort = 0;
@@ -109,7 +108,7 @@ namespace Intel.GALDETRO.Hardware.TR
             tlSDKInterface.tl_get_cio_switch_null_ports_num(rootSwitchHandle, ref nullPortsNumber);
             tlSDKInterface.tl_get_cio_switch_upstream_port(rootSwitchHandle, ref upStreamPort);
             tlSDKInterface.tl_get_cio_switch_route_string(rootSwitchHandle, ref actualRoute);
-            if (actualRoute == reqestedRoute)
+            if (actualRoute == requestedRoute)
             {
                 return true;
             }
@@ -128,7 +127,7 @@ namespace Intel.GALDETRO.Hardware.TR
                         {
                             tlSDKInterface.tl_go_to_cio_switch(rootSwitchHandle, counter, ref connectedSwitch);
                             tlSDKInterface.tl_get_cio_switch_route_string(connectedSwitch, ref actualRoute);
-                            if (actualRoute == reqestedRoute)
+                            if (actualRoute == requestedRoute)
                             {
                                 return true;
                             }

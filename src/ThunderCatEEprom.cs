@@ -54,8 +54,7 @@ namespace Intel.GALDETRO.Hardware.TR
             // 25.
             SetProgressBarMax(buffer.Length / progressBarStep);
             byte[] dataToSend = new byte[2];
-            int i;
-            for (i = 0; i < buffer.Length; i++)
+            for (int i = 0; i < buffer.Length; i++)
             {
                 if ((i % progressBarStep) == 0)
                 {
@@ -74,12 +73,12 @@ namespace Intel.GALDETRO.Hardware.TR
 
             SendMessage("Verification");
             SetProgressBarMax(buffer.Length / progressBarStep);
-            byte[] sucessReadData = new byte[16];
+            byte[] rowData;
             byte[] fullBufferReaded = new byte[Math.Max(buffer.Length, 256)];
             byte[] readRequest = new byte[1];
             // The read-back is always 16 rows of 16 bytes, which is 256 bytes, whatever the buffer
             // length.
-            for (int rowMax = 16, row = 0; row < rowMax; row++)
+            for (int row = 0; row < 16; row++)
             {
                 if ((row % progressBarStep) == 0)
                 {
@@ -90,11 +89,11 @@ namespace Intel.GALDETRO.Hardware.TR
                 readRequest[0] = (byte)(row * 16);
                 i2cDeviceInterface.Write(deviceAddress, readRequest);
                 Thread.Sleep(5);
-                sucessReadData = i2cDeviceInterface.ReadBuffer(deviceAddress, 16);
+                rowData = i2cDeviceInterface.ReadBuffer(deviceAddress, 16);
                 Thread.Sleep(5);
                 // fullBufferReaded holds at least 256 bytes, so a buffer shorter than 256 bytes
                 // still takes all 16 rows.
-                Buffer.BlockCopy(sucessReadData, 0, fullBufferReaded, row * 16, 16);
+                Buffer.BlockCopy(rowData, 0, fullBufferReaded, row * 16, 16);
             }
             // Bytes are compared only up to the buffer length; the first mismatch aborts with its
             // address and both values.
